@@ -76,8 +76,9 @@ namespace NovatServer
 
         static object Value(object value) => value is DBNull ? null : value;
 
-        static string Packet(DataTable table)
+        static string Packet(DataTable table, string name)
         {
+            table.TableName = name;
             var text = new StringWriter();
             table.WriteXml(text);
             return text.ToString();
@@ -135,7 +136,6 @@ namespace NovatServer
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            pDataOUT = new object[0];
             try
             {
                 pDataOUT = Query((string)pDataIN[0], pDataIN.Skip(1).ToArray()).Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).Select(Value).ToArray();
@@ -144,6 +144,7 @@ namespace NovatServer
             }
             catch (SqliteException e)
             {
+                pDataOUT = new object[0];
                 pStError = e.Message;
                 return 1;
             }
@@ -155,11 +156,10 @@ namespace NovatServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             var table = Query(string.IsNullOrEmpty(CommandText) ? "SELECT * FROM " + ProviderName : CommandText, Params ?? new object[0]);
-            table.TableName = ProviderName;
             while (Count >= 0 && table.Rows.Count > Count)
                 table.Rows.RemoveAt(Count);
             RecsOut = table.Rows.Count;
-            return Packet(table);
+            return Packet(table, ProviderName);
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -192,12 +192,8 @@ namespace NovatServer
 
         public object AS_GetParams(string ProviderName, ref object OwnerData) => string.Join(",", Columns(ProviderName));
 
-        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
-        {
-            var table = Query("SELECT * FROM " + ProviderName + " WHERE " + Columns(ProviderName)[0] + " = ?", Row);
-            table.TableName = ProviderName;
-            return Packet(table);
-        }
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData) =>
+            Packet(Query("SELECT * FROM " + ProviderName + " WHERE " + Columns(ProviderName)[0] + " = ?", Row), ProviderName);
 
         public object AS_DataRequest(string ProviderName, object[] Data) =>
             Value(Query((string)Data[0], Data.Skip(1).ToArray()).Rows[0][0]);
