@@ -8,10 +8,10 @@ using System.ServiceModel;
 using Xunit;
 
 /// <summary>
-/// Drives the stand-in server through KNmNovat as the desktop application does. All tests share
-/// one server and its database, so each uses tables of its own.
+/// Drives the stand-in server through KNmNovat as the desktop application does. The tests share
+/// one server, its database and one logged-in session, so each uses tables of its own.
 /// </summary>
-public class KNmNovatTests : IDisposable
+public class KNmNovatTests
 {
     static readonly int Port = FreePort();
     static readonly ServiceHost Host = NovatService.Open(Port);
@@ -25,10 +25,9 @@ public class KNmNovatTests : IDisposable
         return port;
     }
 
-    // The server serves a limited number of sessions at once, so each test closes its own.
-    readonly KNmNovat novat = Connect(Port);
-
-    public void Dispose() => novat.Dispose();
+    // Under Mono the server's listener now and then loses a new connection, which then waits
+    // for the accept timeout (10 minutes), so the tests open as few sessions as they can.
+    static readonly KNmNovat novat = Connect(Port);
 
     static KNmNovat Connect(int port, string password = "clave")
     {
@@ -51,13 +50,17 @@ public class KNmNovatTests : IDisposable
     [Fact]
     public void ProgramLoginChecksTheCredentials()
     {
-        object data;
-        string error;
-        Assert.Equal(0, novat.ProgramLogin(new object[] { "ana", "clave" }, out data, out error));
-        Assert.Equal("ana", ((object[])data)[0]);
-        Assert.StartsWith("urn:uuid:", (string)((object[])data)[1]);
-        Assert.Equal(1, novat.ProgramLogin(new object[] { "ana", "" }, out data, out error));
-        Assert.Equal("Usuario o clave no validos", error);
+        using (var login = new KNmNovat())
+        {
+            login.Set_Appserver("localhost", Port.ToString());
+            object data;
+            string error;
+            Assert.Equal(0, login.ProgramLogin(new object[] { "ana", "clave" }, out data, out error));
+            Assert.Equal("ana", ((object[])data)[0]);
+            Assert.StartsWith("urn:uuid:", (string)((object[])data)[1]);
+            Assert.Equal(1, login.ProgramLogin(new object[] { "ana", "" }, out data, out error));
+            Assert.Equal("Usuario o clave no validos", error);
+        }
     }
 
     [Fact]
@@ -214,8 +217,9 @@ public class KNmNovatTests : IDisposable
     [Fact]
     public void DisposeClosesTheChannel()
     {
-        novat.Dispose();
-        Assert.Throws<COMException>(() => novat.BuscarFechaServidor());
+        var disposed = Connect(Port);
+        disposed.Dispose();
+        Assert.Throws<COMException>(() => disposed.BuscarFechaServidor());
     }
 
     [Fact]
