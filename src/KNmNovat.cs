@@ -322,6 +322,9 @@ namespace KNmNovatBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            // The replaced channel, often faulted, is aborted so that it is not left open.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com =  new ServiceWrapper<INovatWcfContract>(valueA, valueB).Channel;
         }       
 
